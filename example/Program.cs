@@ -8,6 +8,7 @@ namespace Microsoft.VisualStudio.DesignTools.Example
         private static void Main()
         {
             Console.WriteLine("Design-time host services example");
+            TextBufferJobs();
         }
 
         private static void Show(string label, object value)

@@ -160,7 +160,7 @@ namespace Microsoft.VisualStudio.DesignTools.DesignerHost.HostServices
                 // The editor stores "convert tabs to spaces", so the value is negated to get
                 // useTabs.
                 var useTabs = !options.GetOptionValue(DefaultOptions.ConvertTabsToSpacesOptionId);
-                return new EditorOptions(useTabs: useTabs, indentSize: indentSize, tabSize: tabSize);
+                return new EditorOptions(insertTabs: useTabs, indentSize: indentSize, tabSize: tabSize);
             }
         }
 
@@ -1281,7 +1281,7 @@ namespace Microsoft.VisualStudio.DesignTools.DesignerHost.HostServices
             {
                 return new FrozenHostTextRange(
                     snapshot,
-                    snapshot.CreateTrackingSpan(offset, offset + length, SpanTrackingMode.EdgeExclusive, TrackingFidelityMode.UndoRedo));
+                    snapshot.CreateTrackingSpan(offset, length, SpanTrackingMode.EdgeExclusive, TrackingFidelityMode.UndoRedo));
             }
 
             /// <summary>

@@ -79,7 +79,7 @@ namespace Microsoft.VisualStudio.DesignTools.DesignerHost.HostServices
                 return;
             }
 
-            var hostTextContentChange = new RemotableHostTextContentChange(
+            var hostTextContentChange = new RemotableDesignerTextContentChange(
                 e.After.Version.VersionNumber,
                 e.After.Version.ReiteratedVersionNumber,
                 GetTextChanges(normalizedChanges));

@@ -1,0 +1,9 @@
+/*
+ * The undo manager of a host text buffer.
+ */
+namespace Microsoft.VisualStudio.DesignTools.DesignerContract
+{
+    public interface IHostUndoManager
+    {
+    }
+}
