@@ -9,6 +9,7 @@ namespace Microsoft.VisualStudio.DesignTools.Example
         {
             Console.WriteLine("Design-time host services example");
             TextBufferJobs();
+            ContractJobs();
         }
 
         private static void Show(string label, object value)

@@ -1,0 +1,9 @@
+/*
+ * The data of a host source item.
+ */
+namespace Microsoft.VisualStudio.DesignTools.DesignerContract
+{
+    public class HostSourceItemData
+    {
+    }
+}

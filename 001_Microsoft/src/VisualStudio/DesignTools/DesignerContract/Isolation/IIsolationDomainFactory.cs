@@ -1,0 +1,9 @@
+/*
+ * Creates the isolation domains of a host project.
+ */
+namespace Microsoft.VisualStudio.DesignTools.DesignerContract.Isolation
+{
+    public interface IIsolationDomainFactory
+    {
+    }
+}

@@ -1,0 +1,9 @@
+/*
+ * What an isolation domain is created for.
+ */
+namespace Microsoft.VisualStudio.DesignTools.DesignerContract.Isolation
+{
+    public interface IIsolationTarget
+    {
+    }
+}

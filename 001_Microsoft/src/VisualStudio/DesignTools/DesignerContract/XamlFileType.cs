@@ -1,0 +1,9 @@
+/*
+ * The kind of a XAML file, for telemetry.
+ */
+namespace Microsoft.VisualStudio.DesignTools.DesignerContract
+{
+    public enum XamlFileType
+    {
+    }
+}
