@@ -10,6 +10,7 @@ namespace Microsoft.VisualStudio.DesignTools.Example
             Console.WriteLine("Design-time host services example");
             TextBufferJobs();
             ContractJobs();
+            FeedbackJobs();
         }
 
         private static void Show(string label, object value)
