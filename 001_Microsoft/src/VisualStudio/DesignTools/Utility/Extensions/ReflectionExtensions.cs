@@ -135,6 +135,22 @@ namespace Microsoft.VisualStudio.DesignTools.Utility.Extensions
 			throw new InvalidOperationException("Cannot call IsAbstact on an event without an add or remove method.");
 		}
 
+		public static bool IsAbstract(this PropertyInfo property)
+		{
+			if (property == null)
+				throw new ArgumentNullException("property");
+
+			var getter = property.GetMethod;
+			if (getter != null)
+				return getter.IsAbstract;
+
+			var setter = property.SetMethod;
+			if (setter != null)
+				return setter.IsAbstract;
+
+			throw new InvalidOperationException("Cannot call IsAbstract on a property without a getter or setter.");
+		}
+
 		public static IEnumerable<PropertyInfo> GetAbstractProperties(this Type type)
 		{
 			if (type == null)
@@ -216,6 +232,17 @@ namespace Microsoft.VisualStudio.DesignTools.Utility.Extensions
 			throw new InvalidOperationException("Cannot call IsOverride on a property without a getter or setter.");
 		}
 
+		/// <summary>
+		/// A virtual method that reuses its base's slot, as an override does, rather than taking a new one.
+		/// </summary>
+		public static bool IsOverride(this MethodInfo method)
+		{
+			if (method == null)
+				throw new ArgumentNullException("method");
+
+			return method.IsVirtual && (method.Attributes & MethodAttributes.VtableLayoutMask) == MethodAttributes.ReuseSlot;
+		}
+
 		public static bool IsDynamic(this Type type)
 		{
 			if (type == null)
@@ -232,6 +259,21 @@ namespace Microsoft.VisualStudio.DesignTools.Utility.Extensions
 			{
 			}
 			return isDynamic;
+		}
+
+		/// <summary>
+		/// The types a type is built from: the type itself, or for by-ref, pointer and array types the
+		/// element's, and for constructed generic types the definition's and each argument's.
+		/// </summary>
+		public static IEnumerable<Type> GetElementTypes(this Type type)
+		{
+			if (type.HasElementType)
+				return type.GetElementType().GetElementTypes();
+
+			if (type.IsGenericType && !type.IsGenericTypeDefinition)
+				return new[] { type.GetGenericTypeDefinition() }.Concat(type.GetGenericArguments().SelectMany(a => a.GetElementTypes()));
+
+			return new[] { type };
 		}
 
 		public static IList<CustomAttributeData> CustomAttributesData(this MemberInfo member)
