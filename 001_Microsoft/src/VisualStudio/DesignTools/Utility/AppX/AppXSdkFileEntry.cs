@@ -35,7 +35,7 @@ namespace Microsoft.VisualStudio.DesignTools.Utility.AppX
         [XmlArrayItem("ToolboxItems", typeof(AppXSdkToolboxItemsEntry), Form = System.Xml.Schema.XmlSchemaForm.Unqualified, IsNullable = true)]
         public List<AppXSdkToolboxItemsEntry> ToolboxItemsEntries { get; set; }
 
-        [XmlArray("File")]
+        [XmlArray]
         [XmlArrayItem("Registration", typeof(AppXSdkRegistrationEntry), Form = System.Xml.Schema.XmlSchemaForm.Unqualified, IsNullable = true)]
         public List<AppXSdkRegistrationEntry> RegistrationEntries { get; set; }
 
