@@ -48,9 +48,11 @@ namespace Microsoft.VisualStudio.DesignTools.Example
             var publicClasses = AssemblyHelper.GetTypeInformationFromAssembly(library, new[] { coreLibrary, systemRuntime },
                 name =>
                 {
-                    string file = Path.Combine(AppContext.BaseDirectory, new AssemblyName(name).Name + ".dll");
-                    resolved.Add(new AssemblyName(name).Name + (File.Exists(file) ? "" : " (not here)"));
-                    return File.Exists(file) ? file : null;
+                    string simpleName = new AssemblyName(name).Name;
+                    string file = Path.Combine(AppContext.BaseDirectory, simpleName + ".dll");
+                    bool found = File.Exists(file);
+                    resolved.Add(simpleName + (found ? "" : " (not here)"));
+                    return found ? file : null;
                 },
                 type => type.IsPublic && type.IsClass ? type.GetInterfaces().Length : (int?)null).ToList();
             Show("GetTypeInformationFromAssembly: public classes, interfaces they implement", publicClasses.Count + ", " + publicClasses.Sum());

@@ -119,8 +119,9 @@ namespace Microsoft.VisualStudio.DesignTools.Tests
             string[] system = { CoreLibrary, Path.Combine(Path.GetDirectoryName(CoreLibrary), "System.Runtime.dll") };
             var interfaceNames = AssemblyHelper.GetTypeInformationFromAssembly(typeof(AssemblyTests).Assembly.Location, system, name =>
             {
-                asked.Add(new AssemblyName(name).Name);
-                string file = Path.Combine(AppContext.BaseDirectory, new AssemblyName(name).Name + ".dll");
+                string simpleName = new AssemblyName(name).Name;
+                asked.Add(simpleName);
+                string file = Path.Combine(AppContext.BaseDirectory, simpleName + ".dll");
                 return File.Exists(file) ? file : null;
             }, type => type.Name == nameof(PropertyOwner) ? type.GetInterfaces().Single().Name.Length : (int?)null).ToList();
             Assert.Equal(new[] { nameof(IPropertyOwner).Length }, interfaceNames);
