@@ -43,6 +43,8 @@ namespace Microsoft.VisualStudio.DesignTools.Example
             Show("GetReferencedVersion(library, System.Runtime)", AssemblyHelper.GetReferencedVersion(library, "System.Runtime"));
             AssemblyHelper.TryGetAttributeValueAsString(library, "System.Runtime.Versioning.TargetFrameworkAttribute", out string framework);
             Show("TargetFrameworkAttribute value", framework);
+            bool hasString = AssemblyHelper.TryGetAttributeValueAsString(library, "System.Runtime.CompilerServices.RuntimeCompatibilityAttribute", out _, out bool compatibilityFound);
+            Show("RuntimeCompatibilityAttribute (no string argument): string read, attribute found", hasString + ", " + compatibilityFound);
             Show("DoesAssemblyContainAttribute(library, CLSCompliant)", AssemblyHelper.DoesAssemblyContainAttribute(library, "System.CLSCompliantAttribute"));
             var resolved = new List<string>();
             var publicClasses = AssemblyHelper.GetTypeInformationFromAssembly(library, new[] { coreLibrary, systemRuntime },
@@ -108,8 +110,12 @@ namespace Microsoft.VisualStudio.DesignTools.Example
                 Show("runtime type: IsMetadataOnly, IsDisposed", typeof(AssemblyHelper).IsMetadataOnly() + ", " + typeof(AssemblyHelper).IsDisposed());
                 Show("universe type: IsMetadataOnly, IsDisposed", metadataType.IsMetadataOnly() + ", " + metadataType.IsDisposed());
                 Show("GetRuntimeType(universe type) is the loaded type", ReflectionExtensions.GetRuntimeType(metadataType) == typeof(AssemblyHelper));
+                Type baseType = metadataType.Assembly.GetTypes().First(t => t.FullName == typeof(Utility.Telemetry.DataPointCollection).FullName).BaseType;
+                Show("universe DataPointCollection's base type " + baseType.Name + ": IsMetadataOnly, IsDisposed", baseType.IsMetadataOnly() + ", " + baseType.IsDisposed());
+                Show("universe type: CanResolveAssembly", metadataType.CanResolveAssembly());
                 universe.Dispose();
-                Show("universe type after Dispose: IsDisposed", metadataType.IsDisposed());
+                Show("universe type after Dispose: IsDisposed, CanResolveAssembly", metadataType.IsDisposed() + ", " + metadataType.CanResolveAssembly());
+                Show("its base type after Dispose: IsDisposed", baseType.IsDisposed());
             }
 
             Console.WriteLine("Assemblies: AppX SDK manifest");

@@ -2,6 +2,9 @@
  * Stand-in for the unmanaged metadata dispenser that AssemblyMetadataHelper wraps, which can't be
  * had here: a scope opened on a file reads its metadata with System.Reflection.Metadata and keeps
  * the image in memory until it is released, so attribute blobs handed out stay readable until then.
+ * An attribute's blob is handed out only when its constructor's first argument is a string or a
+ * System.Type (stored as its name); any other attribute is found with no blob, as it holds no
+ * string value.
  */
 using System;
 using System.IO;
@@ -148,6 +151,10 @@ namespace Microsoft.VisualStudio.Silverlight
                     CustomAttribute attribute = this.Reader.GetCustomAttribute(handle);
                     if (this.GetAttributeTypeName(attribute.Constructor) == name)
                     {
+                        if (!this.FirstArgumentIsString(attribute.Constructor))
+                        {
+                            return 0;
+                        }
                         BlobReader blob = this.Reader.GetBlobReader(attribute.Value);
                         data = (IntPtr)blob.StartPointer;
                         size = (uint)blob.Length;
@@ -164,17 +171,41 @@ namespace Microsoft.VisualStudio.Silverlight
 
             private string GetAttributeTypeName(EntityHandle constructor)
             {
-                if (constructor.Kind == HandleKind.MethodDefinition)
+                return this.GetTypeName(constructor.Kind == HandleKind.MethodDefinition
+                    ? this.Reader.GetMethodDefinition((MethodDefinitionHandle)constructor).GetDeclaringType()
+                    : this.Reader.GetMemberReference((MemberReferenceHandle)constructor).Parent);
+            }
+
+            private bool FirstArgumentIsString(EntityHandle constructor)
+            {
+                BlobReader signature = this.Reader.GetBlobReader(constructor.Kind == HandleKind.MethodDefinition
+                    ? this.Reader.GetMethodDefinition((MethodDefinitionHandle)constructor).Signature
+                    : this.Reader.GetMemberReference((MemberReferenceHandle)constructor).Signature);
+                signature.ReadSignatureHeader();
+                if (signature.ReadCompressedInteger() == 0)
                 {
-                    TypeDefinition type = this.Reader.GetTypeDefinition(this.Reader.GetMethodDefinition((MethodDefinitionHandle)constructor).GetDeclaringType());
-                    return this.FullName(type.Namespace, type.Name);
+                    return false;
                 }
-                EntityHandle parent = this.Reader.GetMemberReference((MemberReferenceHandle)constructor).Parent;
-                if (parent.Kind != HandleKind.TypeReference)
+                signature.ReadSignatureTypeCode(); // the constructor's return type, void
+
+                // A System.Type argument is stored in the blob as its type's name.
+                SignatureTypeCode first = signature.ReadSignatureTypeCode();
+                return first == SignatureTypeCode.String
+                    || (first == SignatureTypeCode.TypeHandle && this.GetTypeName(signature.ReadTypeHandle()) == "System.Type");
+            }
+
+            private string GetTypeName(EntityHandle type)
+            {
+                if (type.Kind == HandleKind.TypeDefinition)
+                {
+                    TypeDefinition definition = this.Reader.GetTypeDefinition((TypeDefinitionHandle)type);
+                    return this.FullName(definition.Namespace, definition.Name);
+                }
+                if (type.Kind != HandleKind.TypeReference)
                 {
                     return null;
                 }
-                TypeReference reference = this.Reader.GetTypeReference((TypeReferenceHandle)parent);
+                TypeReference reference = this.Reader.GetTypeReference((TypeReferenceHandle)type);
                 return this.FullName(reference.Namespace, reference.Name);
             }
 

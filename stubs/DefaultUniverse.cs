@@ -1,7 +1,8 @@
 /*
  * Stand-in for the metadata reader library's DefaultUniverse, which can't be had here. It hands
- * the reading on to System.Reflection.MetadataLoadContext. Its assemblies and types are marked
- * IMetadataOnly, and its assemblies carry the IDisposed marker that the reflection extensions read,
+ * the reading on to System.Reflection.MetadataLoadContext. Its assemblies and types, and the types
+ * reached from those (base, element and generic types), are marked IMetadataOnly and belong to the
+ * wrapper of their own assembly, and its assemblies carry the IDisposed marker that the reflection extensions read,
  * so they report themselves disposed once the universe is. References are found among the loaded
  * assemblies, then through the Resolve event, then in the running runtime's folder.
  */
@@ -131,11 +132,15 @@ namespace Microsoft.MetadataReader
 
             public override string Location => this.Inner.Location;
 
+            public override bool GlobalAssemblyCache => this.Inner.GlobalAssemblyCache;
+
             public override AssemblyName GetName(bool copiedName) => this.Inner.GetName(copiedName);
 
             public override AssemblyName[] GetReferencedAssemblies() => this.Inner.GetReferencedAssemblies();
 
             public override Type[] GetTypes() => this.Inner.GetTypes().Select(t => (Type)new MetadataOnlyType(this, t)).ToArray();
+
+            public Type WrapType(Type type) => type == null ? null : new MetadataOnlyType(this.universe.Wrap(type.Assembly), type);
         }
 
         private sealed class MetadataOnlyType : TypeDelegator, IMetadataOnly
@@ -149,6 +154,20 @@ namespace Microsoft.MetadataReader
             }
 
             public override Assembly Assembly => this.assembly;
+
+            public override Type BaseType => this.assembly.WrapType(this.typeImpl.BaseType);
+
+            public override bool IsGenericType => this.typeImpl.IsGenericType;
+
+            public override bool IsGenericTypeDefinition => this.typeImpl.IsGenericTypeDefinition;
+
+            public override bool IsGenericParameter => this.typeImpl.IsGenericParameter;
+
+            public override Type GetElementType() => this.assembly.WrapType(this.typeImpl.GetElementType());
+
+            public override Type GetGenericTypeDefinition() => this.assembly.WrapType(this.typeImpl.GetGenericTypeDefinition());
+
+            public override Type[] GetGenericArguments() => this.typeImpl.GetGenericArguments().Select(this.assembly.WrapType).ToArray();
         }
     }
 }

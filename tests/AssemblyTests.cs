@@ -13,6 +13,7 @@ using Microsoft.VisualStudio.DesignTools.Tests;
 using Microsoft.VisualStudio.DesignTools.Utility;
 using Microsoft.VisualStudio.DesignTools.Utility.AppX;
 using Microsoft.VisualStudio.DesignTools.Utility.Extensions;
+using Microsoft.VisualStudio.DesignTools.Utility.Telemetry;
 using Microsoft.VisualStudio.Utilities;
 using Xunit;
 
@@ -108,6 +109,9 @@ namespace Microsoft.VisualStudio.DesignTools.Tests
             Assert.False(AssemblyHelper.TryGetAttributeValueAsString(Library, "System.Runtime.CompilerServices.CompilationRelaxationsAttribute", out string relaxations, out bool exists));
             Assert.True(exists);
             Assert.Null(relaxations);
+            Assert.False(AssemblyHelper.TryGetAttributeValueAsString(Library, "System.Runtime.CompilerServices.ExtensionAttribute", out string extension, out exists));
+            Assert.True(exists);
+            Assert.Null(extension);
             Assert.False(AssemblyHelper.DoesAssemblyContainAttribute(Library, "System.CLSCompliantAttribute"));
             Assert.False(AssemblyHelper.DoesAssemblyContainAttribute(text, "System.CLSCompliantAttribute"));
         }
@@ -251,16 +255,23 @@ namespace Microsoft.VisualStudio.DesignTools.Tests
         {
             Assert.False(typeof(AssemblyHelper).IsMetadataOnly());
             Assert.False(typeof(List<AssemblyTests>).IsDisposed());
-            Type metadataType;
+            Type metadataType, baseType;
             using (var universe = new DefaultUniverse())
             {
                 metadataType = universe.LoadAssemblyFromFile(Library).GetTypes().First(t => t.FullName == typeof(AssemblyHelper).FullName);
                 Assert.True(metadataType.IsMetadataOnly());
                 Assert.True(metadataType.Assembly.IsMetadataOnly());
                 Assert.False(metadataType.IsDisposed());
+                Assert.True(metadataType.CanResolveAssembly());
                 Assert.Same(typeof(AssemblyHelper), ReflectionExtensions.GetRuntimeType(metadataType));
+                baseType = metadataType.Assembly.GetTypes().First(t => t.FullName == typeof(DataPointCollection).FullName).BaseType;
+                Assert.True(baseType.IsMetadataOnly());
+                Assert.True(baseType.GetGenericTypeDefinition().Assembly.IsMetadataOnly());
+                Assert.True(baseType.GetGenericArguments().Single().IsMetadataOnly());
+                Assert.Same(typeof(List<DataPoint>), ReflectionExtensions.GetRuntimeType(baseType));
             }
             Assert.True(metadataType.IsDisposed());
+            Assert.True(baseType.IsDisposed());
             Assert.False(metadataType.CanResolveAssembly());
             Assert.Equal(metadataType.Assembly.GetName().FullName, AssemblyHelper.GetAssemblyName(metadataType.Assembly).FullName);
         }
