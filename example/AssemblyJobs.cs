@@ -106,11 +106,12 @@ namespace Microsoft.VisualStudio.DesignTools.Example
             Show("TransformType(List<int>[], int->long)", ReflectionExtensions.TransformType(typeof(List<int>[]), t => t == typeof(int) ? typeof(long) : t));
             using (var universe = new DefaultUniverse())
             {
-                Type metadataType = universe.LoadAssemblyFromFile(library).GetTypes().First(t => t.FullName == typeof(AssemblyHelper).FullName);
+                Type[] metadataTypes = universe.LoadAssemblyFromFile(library).GetTypes();
+                Type metadataType = metadataTypes.First(t => t.FullName == typeof(AssemblyHelper).FullName);
                 Show("runtime type: IsMetadataOnly, IsDisposed", typeof(AssemblyHelper).IsMetadataOnly() + ", " + typeof(AssemblyHelper).IsDisposed());
                 Show("universe type: IsMetadataOnly, IsDisposed", metadataType.IsMetadataOnly() + ", " + metadataType.IsDisposed());
                 Show("GetRuntimeType(universe type) is the loaded type", ReflectionExtensions.GetRuntimeType(metadataType) == typeof(AssemblyHelper));
-                Type baseType = metadataType.Assembly.GetTypes().First(t => t.FullName == typeof(Utility.Telemetry.DataPointCollection).FullName).BaseType;
+                Type baseType = metadataTypes.First(t => t.FullName == typeof(Utility.Telemetry.DataPointCollection).FullName).BaseType;
                 Show("universe DataPointCollection's base type " + baseType.Name + ": IsMetadataOnly, IsDisposed", baseType.IsMetadataOnly() + ", " + baseType.IsDisposed());
                 Show("universe type: CanResolveAssembly", metadataType.CanResolveAssembly());
                 universe.Dispose();

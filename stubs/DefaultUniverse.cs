@@ -2,9 +2,9 @@
  * Stand-in for the metadata reader library's DefaultUniverse, which can't be had here. It hands
  * the reading on to System.Reflection.MetadataLoadContext. Its assemblies and types, and the types
  * reached from those (base, element and generic types), are marked IMetadataOnly and belong to the
- * wrapper of their own assembly, and its assemblies carry the IDisposed marker that the reflection extensions read,
- * so they report themselves disposed once the universe is. References are found among the loaded
- * assemblies, then through the Resolve event, then in the running runtime's folder.
+ * wrapper of their own assembly. Its assemblies carry the IDisposed marker that the reflection
+ * extensions read, so they report themselves disposed once the universe is. References are found
+ * among the loaded assemblies, then through the Resolve event, then in the running runtime's folder.
  */
 using System;
 using System.Collections.Generic;

@@ -258,13 +258,14 @@ namespace Microsoft.VisualStudio.DesignTools.Tests
             Type metadataType, baseType;
             using (var universe = new DefaultUniverse())
             {
-                metadataType = universe.LoadAssemblyFromFile(Library).GetTypes().First(t => t.FullName == typeof(AssemblyHelper).FullName);
+                Type[] metadataTypes = universe.LoadAssemblyFromFile(Library).GetTypes();
+                metadataType = metadataTypes.First(t => t.FullName == typeof(AssemblyHelper).FullName);
                 Assert.True(metadataType.IsMetadataOnly());
                 Assert.True(metadataType.Assembly.IsMetadataOnly());
                 Assert.False(metadataType.IsDisposed());
                 Assert.True(metadataType.CanResolveAssembly());
                 Assert.Same(typeof(AssemblyHelper), ReflectionExtensions.GetRuntimeType(metadataType));
-                baseType = metadataType.Assembly.GetTypes().First(t => t.FullName == typeof(DataPointCollection).FullName).BaseType;
+                baseType = metadataTypes.First(t => t.FullName == typeof(DataPointCollection).FullName).BaseType;
                 Assert.True(baseType.IsMetadataOnly());
                 Assert.True(baseType.GetGenericTypeDefinition().Assembly.IsMetadataOnly());
                 Assert.True(baseType.GetGenericArguments().Single().IsMetadataOnly());
