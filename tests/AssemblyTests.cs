@@ -233,6 +233,7 @@ namespace Microsoft.VisualStudio.DesignTools.Tests
         {
             Assert.Equal(typeof(Stream).GetProperty("Length"), typeof(Stream).GetProperty(typeof(Stream).GetMethod("get_Length")));
             Assert.Null(typeof(Stream).GetProperty(typeof(Stream).GetMethod("Flush", Type.EmptyTypes)));
+            Assert.Equal(typeof(OperationCanceledException).GetProperty("CancellationToken"), typeof(OperationCanceledException).GetProperty(typeof(OperationCanceledException).GetMethod("set_CancellationToken", BindingFlags.Instance | BindingFlags.NonPublic)));
             Assert.Equal(typeof(Console).GetEvent("CancelKeyPress"), typeof(Console).GetEvent(typeof(Console).GetMethod("remove_CancelKeyPress")));
             Assert.Single(typeof(StreamReader).GetMinimumArityConstructor().GetParameters());
             Assert.True(typeof(Stream).GetMinimumArityConstructor().IsFamily);
@@ -298,6 +299,12 @@ namespace Microsoft.VisualStudio.DesignTools.Tests
                 Assert.Equal(new[] { "Microsoft.VCLibs, version=14.0", "Sample.Core" }, read.DependencyEntries.Select(d => d.Identity));
             }
             Assert.Empty(new AppXSdkManifest().DependencyEntries);
+            string text = "<FileList DisplayName=\"Sample SDK\"><File Reference=\"Sample.winmd\"><ToolboxItems VSCategory=\"Sample\"><Item Type=\"Sample.Widget\" /></ToolboxItems>"
+                + "<Registration Type=\"Sample.Widget\" Implementation=\"Sample.dll\" /></File></FileList>";
+            var plain = (AppXSdkManifest)serializer.Deserialize(new StringReader(text));
+            var plainFile = plain.FileEntries.Single();
+            Assert.Equal("Sample.Widget", plainFile.ToolboxItemsEntries.Single().ItemEntries.Single().Type);
+            Assert.Equal("Sample.dll", plainFile.RegistrationEntries.Single().Implementation);
         }
 
         public class PropertyOwner : IPropertyOwner

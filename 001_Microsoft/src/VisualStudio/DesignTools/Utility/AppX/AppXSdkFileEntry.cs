@@ -27,16 +27,13 @@ namespace Microsoft.VisualStudio.DesignTools.Utility.AppX
         public string Redist { get; set; }
 
         /// <summary>
-        /// Entries are read from a nested wrapper element, also named File, in which each
-        /// ToolboxItems child becomes one entry. IsNullable lets a nil item come through as a null
-        /// list element.
+        /// Each ToolboxItems child of the File element becomes one entry. IsNullable lets a nil
+        /// item come through as a null list element.
         /// </summary>
-        [XmlArray("File")]
-        [XmlArrayItem("ToolboxItems", typeof(AppXSdkToolboxItemsEntry), Form = System.Xml.Schema.XmlSchemaForm.Unqualified, IsNullable = true)]
+        [XmlElement("ToolboxItems", typeof(AppXSdkToolboxItemsEntry), Form = System.Xml.Schema.XmlSchemaForm.Unqualified, IsNullable = true)]
         public List<AppXSdkToolboxItemsEntry> ToolboxItemsEntries { get; set; }
 
-        [XmlArray]
-        [XmlArrayItem("Registration", typeof(AppXSdkRegistrationEntry), Form = System.Xml.Schema.XmlSchemaForm.Unqualified, IsNullable = true)]
+        [XmlElement("Registration", typeof(AppXSdkRegistrationEntry), Form = System.Xml.Schema.XmlSchemaForm.Unqualified, IsNullable = true)]
         public List<AppXSdkRegistrationEntry> RegistrationEntries { get; set; }
 
         /// <summary>

@@ -70,11 +70,10 @@ namespace Microsoft.VisualStudio.DesignTools.Utility.AppX
         public string UseProcessorArchitecture { get; set; }
 
         /// <summary>
-        /// File entries are read from a FileList wrapper element whose File children each become
-        /// one entry. Nil items are not expected here, since IsNullable is false.
+        /// Each File child of the root FileList element becomes one entry. Nil items are not
+        /// expected here, since IsNullable is false.
         /// </summary>
-        [XmlArray("FileList")]
-        [XmlArrayItem("File", typeof(AppXSdkFileEntry), Form = System.Xml.Schema.XmlSchemaForm.Unqualified, IsNullable = false)]
+        [XmlElement("File", typeof(AppXSdkFileEntry), Form = System.Xml.Schema.XmlSchemaForm.Unqualified, IsNullable = false)]
         public List<AppXSdkFileEntry> FileEntries { get; set; }
 
         /// <summary>

@@ -1,6 +1,6 @@
 /*
  * Maps toolbox XML for XmlSerializer: a ToolboxItems root with VSCategory and BlendCategory
- * attributes holds a nested ToolboxItems list of Item elements, each with a Type attribute.
+ * attributes holds Item elements, each with a Type attribute.
  */
 using System;
 using System.Collections.Generic;
@@ -48,8 +48,7 @@ namespace Microsoft.VisualStudio.DesignTools.Utility.AppX
 			set;
 		}
 
-		[XmlArray("ToolboxItems")]
-		[XmlArrayItem("Item", IsNullable = true, Form = System.Xml.Schema.XmlSchemaForm.Unqualified, Type = typeof(AppXSdkToolboxItem))]
+		[XmlElement("Item", IsNullable = true, Form = System.Xml.Schema.XmlSchemaForm.Unqualified, Type = typeof(AppXSdkToolboxItem))]
 		public List<AppXSdkToolboxItem> ItemEntries {
 			get;
 			set;

@@ -27,10 +27,11 @@ namespace Microsoft.VisualStudio.DesignTools.Utility.Extensions
 				return null; 
 			}
 
-			// The flags mirror the accessor's own static and visibility traits; matching is by
-			// accessor identity, so a getter or setter MethodInfo maps back to its property.
+			// The flags mirror the accessor's static trait and take both visibilities, since a
+			// property with one public accessor counts as public; matching is by accessor
+			// identity, so a getter or setter MethodInfo maps back to its property.
 			var binding = methodInfo.IsStatic ? BindingFlags.Static : BindingFlags.Instance;
-			binding |= methodInfo.IsPublic ? BindingFlags.Public : BindingFlags.NonPublic;
+			binding |= BindingFlags.Public | BindingFlags.NonPublic;
 			foreach (var prop in type.GetProperties(binding))
 			{
 				if (prop.SetMethod == methodInfo || prop.GetMethod == methodInfo)

@@ -110,8 +110,11 @@ namespace Microsoft.VisualStudio.DesignTools.Utility.Feedback
 		{
 			// Registers the project on first use; the load time is then filed under its completion
 			// type.
-			var data = EnsureProjectRegisteredAndGetData(projectId);
-			data.OnCompletion(loadTime);
+			lock (syncLock)
+			{
+				var data = EnsureProjectRegisteredAndGetData(projectId);
+				data.OnCompletion(loadTime);
+			}
 		}
 
 		/// <summary>
