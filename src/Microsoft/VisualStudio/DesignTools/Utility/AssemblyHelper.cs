@@ -672,8 +672,7 @@ namespace Microsoft.VisualStudio.DesignTools.Utility
 
             try
             {
-                Type[] returnTypes = assembly.GetTypes();
-                return returnTypes;
+                return assembly.GetTypes();
             }
             catch (ReflectionTypeLoadException typeLoadException)
             {
@@ -786,7 +785,7 @@ namespace Microsoft.VisualStudio.DesignTools.Utility
                 // IOException also covers FileNotFoundException and FileLoadException, so those
                 // give null. Other failures, such as an ArgumentException for a malformed display
                 // name, propagate.
-                return (Assembly.Load(assemblyFullName));
+                return Assembly.Load(assemblyFullName);
             }
             // File does not exist.
             catch (IOException)
@@ -819,8 +818,7 @@ namespace Microsoft.VisualStudio.DesignTools.Utility
             {
                 // This has the same failure handling as the string overload. The name object goes
                 // straight to Assembly.Load without validation, so a null name is not caught here.
-                Assembly returnAssembly = Assembly.Load(assemblyName);
-                return returnAssembly;
+                return Assembly.Load(assemblyName);
             }
             // File does not exist.
             catch (IOException)
@@ -885,7 +883,7 @@ namespace Microsoft.VisualStudio.DesignTools.Utility
 
                     // Assembly.LoadFrom uses the load-from context, so later requests for the same
                     // identity can resolve to this already loaded assembly.
-                    return (Assembly.LoadFrom(path));
+                    return Assembly.LoadFrom(path);
                 }
             }
             // File exists but does not contain an assembly manifest.
@@ -973,7 +971,7 @@ namespace Microsoft.VisualStudio.DesignTools.Utility
                     // Assembly.LoadFile loads exactly this file. Two files with the same identity
                     // in different folders therefore become two distinct Assembly objects, which
                     // is what the remarks rely on.
-                    return (Assembly.LoadFile(path));
+                    return Assembly.LoadFile(path);
                 }
             }
             // File exists but does not contain an assembly manifest.
@@ -1238,8 +1236,8 @@ namespace Microsoft.VisualStudio.DesignTools.Utility
             // The method is an iterator, so the directory listing happens only when the caller
             // starts enumerating. ToArray takes the listing in one pass before any item is
             // yielded.
-            var globalization = AccessHelper.AccessService.DirectoryEnumerateDirectories(originalAssemblyDirectory, "*", SearchOption.TopDirectoryOnly).ToArray();
-            foreach (string cultureSpecificFolderPath in globalization) 
+            var cultureFolderPaths = AccessHelper.AccessService.DirectoryEnumerateDirectories(originalAssemblyDirectory, "*", SearchOption.TopDirectoryOnly).ToArray();
+            foreach (string cultureSpecificFolderPath in cultureFolderPaths)
             {
                 string cultureName = PathHelperBase.GetFileOrDirectoryName(cultureSpecificFolderPath);
                 try
@@ -1247,7 +1245,7 @@ namespace Microsoft.VisualStudio.DesignTools.Utility
                     // The lookup only decides whether the folder name is a recognized culture, and
                     // unrecognized names are skipped. The resource file is not checked, so
                     // "bin\fr\Foo.resources.dll" is yielded even if it does not exist.
-                    CultureInfo cultureForFolder = CultureInfo.GetCultureInfo(cultureName);
+                    CultureInfo.GetCultureInfo(cultureName);
                 }
                 catch (CultureNotFoundException)
                 {
@@ -1300,14 +1298,14 @@ namespace Microsoft.VisualStudio.DesignTools.Utility
 
             // Handle DesignTools resource assemblies
             // DesignTools satellite assemblies look like this: Microsoft.VisualStudio.DesignTools.Xyz.resources, Version=1.0.0.0, Culture=fr, PublicKeyToken=31bf3856ad364e35
-            const string desigToolsPrefix = "Microsoft.VisualStudio.DesignTools";
-            const string desigToolsPublicKeyToken = "31bf3856ad364e35";
-            const string desigToolsResourcePayload = ".resources,";
+            const string designToolsPrefix = "Microsoft.VisualStudio.DesignTools";
+            const string designToolsPublicKeyToken = "31bf3856ad364e35";
+            const string designToolsResourcePayload = ".resources,";
             // All three conditions must hold. The token must be the final characters, so a display
             // name with anything after the token, such as an extra property, does not match.
-            if (assemblyName.StartsWith(desigToolsPrefix, StringComparison.Ordinal) &&
-                assemblyName.EndsWith(desigToolsPublicKeyToken, StringComparison.Ordinal) &&
-                assemblyName.Contains(desigToolsResourcePayload))
+            if (assemblyName.StartsWith(designToolsPrefix, StringComparison.Ordinal) &&
+                assemblyName.EndsWith(designToolsPublicKeyToken, StringComparison.Ordinal) &&
+                assemblyName.Contains(designToolsResourcePayload))
                 return true;
 
             // No match found
@@ -1318,8 +1316,7 @@ namespace Microsoft.VisualStudio.DesignTools.Utility
         {
             // The existence flag is discarded, so false cannot tell a missing attribute apart from
             // a present attribute without a readable string value.
-            bool temp = false;
-            return TryGetAttributeValueAsString(path, attributeName, out attributeValue, out temp);
+            return TryGetAttributeValueAsString(path, attributeName, out attributeValue, out _);
         }
 
         /// <summary>
@@ -1330,8 +1327,8 @@ namespace Microsoft.VisualStudio.DesignTools.Utility
         public static bool TryGetAttributeValueAsString(string path, string attributeName, out string attributeValue, out bool attributeExists)
         {
             AssemblyMetadataHelper.IMetaDataDispenserEx dispenser = null;
-            AssemblyMetadataHelper.IMetaDataAssemblyImport assemblyMdAI = null;
-            AssemblyMetadataHelper.IMetaDataImport mdImprt = null;
+            AssemblyMetadataHelper.IMetaDataAssemblyImport assemblyImport = null;
+            AssemblyMetadataHelper.IMetaDataImport metadataImport = null;
 
             IntPtr ptrData = IntPtr.Zero;
             uint blobSize = 0;
@@ -1344,23 +1341,23 @@ namespace Microsoft.VisualStudio.DesignTools.Utility
                 if (dispenser == null)
                     return false; // Unlikely, but this is a stop gap
 
-                assemblyMdAI = AssemblyMetadataHelper.OpenScope(dispenser, path);
-                if (assemblyMdAI == null)
+                assemblyImport = AssemblyMetadataHelper.OpenScope(dispenser, path);
+                if (assemblyImport == null)
                     return false;
 
                 // The assembly import object is cast to the general import interface to reach
                 // GetCustomAttributeByName. If it does not support that interface, false is
                 // returned.
-                mdImprt = assemblyMdAI as AssemblyMetadataHelper.IMetaDataImport;
-                if (mdImprt == null)
+                metadataImport = assemblyImport as AssemblyMetadataHelper.IMetaDataImport;
+                if (metadataImport == null)
                     return false;
 
                 int hRes;
 
                 // The lookup is scoped to the assembly token, so only assembly-level attributes
                 // are found. Attributes on types or members are not searched.
-                int assemblyToken = assemblyMdAI.GetAssemblyFromScope();
-                hRes = mdImprt.GetCustomAttributeByName(assemblyToken, attributeName, out ptrData, out blobSize);
+                int assemblyToken = assemblyImport.GetAssemblyFromScope();
+                hRes = metadataImport.GetCustomAttributeByName(assemblyToken, attributeName, out ptrData, out blobSize);
 
                 // Any result other than S_OK, including a not-found result, gives false with
                 // attributeExists left false.
@@ -1371,10 +1368,10 @@ namespace Microsoft.VisualStudio.DesignTools.Utility
 
                 if (ptrData != IntPtr.Zero && blobSize > 0)
                 {
-                    string attrName;
-                    if (AssemblyMetadataHelper.TryReadMetadataString(ptrData, blobSize, out attrName))
+                    string stringValue;
+                    if (AssemblyMetadataHelper.TryReadMetadataString(ptrData, blobSize, out stringValue))
                     {
-                        attributeValue = attrName;
+                        attributeValue = stringValue;
                         return true; // Found a string.
                     }
                 }
@@ -1398,9 +1395,9 @@ namespace Microsoft.VisualStudio.DesignTools.Utility
             {
                 // The import scope is released before the dispenser that created it. Both are
                 // tested for null because any early return may leave them unset.
-                if (assemblyMdAI != null)
+                if (assemblyImport != null)
                 {
-                    AssemblyMetadataHelper.ReleaseAssemblyImport(assemblyMdAI);
+                    AssemblyMetadataHelper.ReleaseAssemblyImport(assemblyImport);
                 }
                 if (dispenser != null)
                 {
@@ -1417,10 +1414,8 @@ namespace Microsoft.VisualStudio.DesignTools.Utility
         {
             // Only the existence flag is returned, so an attribute counts even when its value is
             // not a string. COM failures other than no-data still propagate.
-            bool dumb = false;
-            string dumb2 = null;
-            TryGetAttributeValueAsString(path, name, out dumb2, out dumb);
-            return dumb;
+            TryGetAttributeValueAsString(path, name, out _, out bool attributeExists);
+            return attributeExists;
         }
 
 
