@@ -50,7 +50,7 @@ namespace Microsoft.VisualStudio.DesignTools.DesignerHost.HostServices
                 OwnerDocumentId = ownerDocumentId;
                 // A null address is stored as an empty string, so comparing and hashing never meet
                 // null.
-                Uri = ((uri != null) ? uri.ToString() : null) ?? string.Empty;
+                Uri = uri?.ToString() ?? string.Empty;
                 ModernResourceInfo = modernResourceInfo ?? NullModernResourceInfo;
                 // The hash is computed once, since every part is immutable. The address is
                 // upper-cased first, so "a.xaml" and "A.XAML" hash alike, matching the

@@ -130,7 +130,7 @@ namespace Microsoft.VisualStudio.DesignTools.DesignerHost.HostServices
         {
             get
             {
-                var snapshot = (this.suspendedSnapshot ?? this.buffer.CurrentSnapshot);
+                var snapshot = this.suspendedSnapshot ?? this.buffer.CurrentSnapshot;
                 if (this.currentSnapshot == null || this.currentSnapshot.Snapshot != snapshot)
                 {
                     this.currentSnapshot = new HostTextSnapshot(this, snapshot);
@@ -430,7 +430,7 @@ namespace Microsoft.VisualStudio.DesignTools.DesignerHost.HostServices
         {
             // Removes the oldest queued snapshot in first-in, first-out order; nothing happens
             // when the queue is empty.
-            this.deferredTextChangeSnapshots.TryDequeue(out var deferredSnapshot);
+            this.deferredTextChangeSnapshots.TryDequeue(out _);
         }
 
         /// <summary>
@@ -718,8 +718,7 @@ namespace Microsoft.VisualStudio.DesignTools.DesignerHost.HostServices
             {
                 return new FrozenHostTextRange(this.CurrentSnapshot, trackingTextRange.Span);
             }
-            var rangeStart = textRange.Offset;
-            return new SimpleHostTextRange(rangeStart, textRange.Length);
+            return new SimpleHostTextRange(textRange.Offset, textRange.Length);
         }
 
         IHostReadOnlyTextBuffer IHostReadOnlyTextBuffer.Freeze()
@@ -747,7 +746,7 @@ namespace Microsoft.VisualStudio.DesignTools.DesignerHost.HostServices
             GC.SuppressFinalize(this);
         }
 
-        #region IGenuineBufferProvider members
+        #region IBufferWrapperProvider members
 
         ITextBufferWrapper IBufferWrapperProvider.GenuineBuffer
         {
@@ -1201,7 +1200,7 @@ namespace Microsoft.VisualStudio.DesignTools.DesignerHost.HostServices
                 var self = (IHostTextLocation)this;
                 // Only line and column are compared, so locations taken from different snapshots
                 // can be equal.
-                return (object)self == (object)other || ((object)other != null && self.Line == other.Line && self.Column == other.Column);
+                return self == other || (other != null && self.Line == other.Line && self.Column == other.Column);
             }
         }
 

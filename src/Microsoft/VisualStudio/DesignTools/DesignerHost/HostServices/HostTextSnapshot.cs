@@ -64,13 +64,13 @@ namespace Microsoft.VisualStudio.DesignTools.DesignerHost.HostServices
 				return this.Snapshot.Length;
 			}
 
-            ITextSnapshotLine tssl = this.Snapshot.GetLineFromLineNumber(line);
+            ITextSnapshotLine snapshotLine = this.Snapshot.GetLineFromLineNumber(line);
 #pragma warning restore RECS0017 // Possible compare of value type with 'null'
-            if ((object)tssl == null){
+            if (snapshotLine == null){
 				return 1;
 			}
 
-			return tssl.Start.Position;
+			return snapshotLine.Start.Position;
 		}
 
 		/// <summary>

@@ -28,7 +28,7 @@ namespace Microsoft.VisualStudio.DesignTools.DesignerContract.Isolation.Remoting
 
 		public override int GetHashCode()
 		{
-			ILifetimeToken lifetimeToken = (this.lifetimeToken);
+			ILifetimeToken lifetimeToken = this.lifetimeToken;
 			if (lifetimeToken != null)
 			{
 				return lifetimeToken.GetHashCode();
@@ -38,16 +38,16 @@ namespace Microsoft.VisualStudio.DesignTools.DesignerContract.Isolation.Remoting
 
 		public override bool Equals(object obj)
 		{
-			RemoteHandle<T> remoteHandle = (obj as RemoteHandle<T>);
-			ILifetimeToken lifetimeToken = (this.lifetimeToken);
+			RemoteHandle<T> remoteHandle = obj as RemoteHandle<T>;
+			ILifetimeToken lifetimeToken = this.lifetimeToken;
 			// Two handles are equal only when both have tokens and those tokens are equal. A
 			// handle without a token equals nothing, not even itself.
 			if ((remoteHandle != null) && (lifetimeToken != null))
 			{
-				ILifetimeToken lifetimeToken2 = remoteHandle.lifetimeToken;
-				if (lifetimeToken2 != null)
+				ILifetimeToken otherLifetimeToken = remoteHandle.lifetimeToken;
+				if (otherLifetimeToken != null)
 				{
-					return lifetimeToken.Equals(lifetimeToken2);
+					return lifetimeToken.Equals(otherLifetimeToken);
 				}
 			}
 			return false;
@@ -68,7 +68,7 @@ namespace Microsoft.VisualStudio.DesignTools.DesignerContract.Isolation.Remoting
 		{
 			get
 			{
-				ILifetimeToken lifetimeToken = (this.lifetimeToken);
+				ILifetimeToken lifetimeToken = this.lifetimeToken;
 				return (lifetimeToken != null) && lifetimeToken.IsAlive;
 			}
 		}
@@ -77,7 +77,7 @@ namespace Microsoft.VisualStudio.DesignTools.DesignerContract.Isolation.Remoting
 		{
 			get
 			{
-				ILifetimeToken lifetimeToken = (this.lifetimeToken);
+				ILifetimeToken lifetimeToken = this.lifetimeToken;
 				if (lifetimeToken == null)
 				{
 					return null;
@@ -89,7 +89,7 @@ namespace Microsoft.VisualStudio.DesignTools.DesignerContract.Isolation.Remoting
 		{
 			get
 			{
-				ILifetimeToken lifetimeToken = (this.lifetimeToken);
+				ILifetimeToken lifetimeToken = this.lifetimeToken;
 				if (lifetimeToken == null)
 				{
 					return 0;
@@ -101,7 +101,7 @@ namespace Microsoft.VisualStudio.DesignTools.DesignerContract.Isolation.Remoting
 		{
 			get
 			{
-				ILifetimeToken lifetimeToken = (this.lifetimeToken);
+				ILifetimeToken lifetimeToken = this.lifetimeToken;
 				if (lifetimeToken == null)
 				{
 					return 0;
@@ -113,7 +113,7 @@ namespace Microsoft.VisualStudio.DesignTools.DesignerContract.Isolation.Remoting
 		{
 			get
 			{
-				ILifetimeToken lifetimeToken = (this.lifetimeToken);
+				ILifetimeToken lifetimeToken = this.lifetimeToken;
 				if ((lifetimeToken != null) && !lifetimeToken.IsAlive)
 				{
 					this.Dispose();
