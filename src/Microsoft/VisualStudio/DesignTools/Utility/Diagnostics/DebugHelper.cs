@@ -33,13 +33,11 @@ namespace Microsoft.VisualStudio.DesignTools.Utility.Diagnostics
 		[Conditional("DEBUG")]
 		public static void FinalizerAssert(bool condition, string message = null, string stackTrace = null)
 		{
-			bool unitTest = UnitTestHelper.IsUnitTestEnvironment;
 		}
 
 		[Conditional("DEBUG")]
 		public static void FinalizerFail(string message = null, string stackTrace = null)
 		{
-			bool unitTest = UnitTestHelper.IsUnitTestEnvironment;
 		}
 
 		/// <summary>

@@ -96,13 +96,13 @@ namespace Microsoft.VisualStudio.DesignTools.Utility.Feedback
 					sb.Append(",");
 				}
 
-				int outOfRage = 0;
+				int outOfRange = 0;
 				for (int i = ReportedBucketCount; i < buckets.Length; i++)
 				{
-					outOfRage += buckets[i];
+					outOfRange += buckets[i];
 				}
 
-				sb.Append(outOfRage.ToString(CultureInfo.InvariantCulture));
+				sb.Append(outOfRange.ToString(CultureInfo.InvariantCulture));
 				sb.Append("]");
 				return sb.ToString();
 			}
@@ -119,7 +119,7 @@ namespace Microsoft.VisualStudio.DesignTools.Utility.Feedback
 
 			// Example: 137 ms lands in bucket 2, while 7000 ms gives 140, which is capped to
 			// overflow bucket 100.
-			var pos = (int)addedLoadTime / TimePerBucket;
+			var pos = addedLoadTime / TimePerBucket;
 			pos = Math.Min(pos, BucketCount);
 			buckets[pos]++;
 		}

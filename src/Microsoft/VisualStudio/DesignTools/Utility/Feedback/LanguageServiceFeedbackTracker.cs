@@ -206,7 +206,7 @@ namespace Microsoft.VisualStudio.DesignTools.Utility.Feedback
 			if (errorNames.Count == 0)
 				return;
 
-			if (errorReportProjectList.Contains(filePath))
+			if (errorReportFileList.Contains(filePath))
 				return;
 
 			// Example: errors A and B are sent as A;B.
@@ -222,7 +222,7 @@ namespace Microsoft.VisualStudio.DesignTools.Utility.Feedback
 			VsTelemetryService.Current.ReportEvent(TelemetryArea.XamlWindow,
 				"LanguageServiceParseError",
 				points);
-			errorReportProjectList.Add(filePath);
+			errorReportFileList.Add(filePath);
 		}
 
 		private static HashSet<Guid> authoringModeProjectList = new HashSet<Guid>();
@@ -230,7 +230,7 @@ namespace Microsoft.VisualStudio.DesignTools.Utility.Feedback
 		/// Ordinal ignore-case comparison, so two spellings of a path that differ only in letter
 		/// case count as the same file.
 		/// </summary>
-		private static HashSet<string> errorReportProjectList = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+		private static HashSet<string> errorReportFileList = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
 		/// <summary>
 		/// Read and written only under syncLock in this class.
 		/// </summary>
